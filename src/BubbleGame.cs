@@ -1,6 +1,3 @@
-using System.Windows.Controls;
-using System.Windows;
-
 namespace BubbleBreaker
 {
     public enum CellState
