@@ -30,6 +30,24 @@ namespace BubbleBreaker
             this.ApplicationBar.Buttons.Add(abm_no);
         }
 
+        private void ApplicationBarIconButton_Click_Yes(object sender, EventArgs e)
+        {
+            int seed;
+            // A box that holds no seed from 0 to MaxRandSeed - 1 leaves the page open and the
+            // configuration unchanged.
+            if (!int.TryParse(edtSeed.Text, out seed) || seed < 0 || seed >= GameConfigure.MaxRandSeed)
+            {
+                return;
+            }
+            GameConfigure.Instance.StoredRandSeed = seed;
+            // The list items begin at 2, so index n - 2 gives a bubble count of n.
+            GameConfigure.Instance.BubbleCount = lbBubbleCount.SelectedIndex + 2;
+            GameConfigure.Instance.StartNewGame = true;
+            // Navigated to rather than gone back to, so that it reaches the game page from the
+            // ranking page too; GamePage clears the back stack when it loads.
+            NavigationService.Navigate(new Uri("/GamePage.xaml", UriKind.Relative));
+        }
+
         private void ApplicationBarIconButton_Click_NewRandom(object sender, EventArgs e)
         {
             edtSeed.Text = (new Random()).Next(10000).ToString();
