@@ -114,16 +114,16 @@ namespace BubbleBreaker
             _selectedRow = (int)pt.Y/s_rowHeight;
             
             // When the bottom row was filled in for the last game rather than taken from the list,
-            // a tap on or below it selects the last game's board.
-            if ( _selectedRow >= _maxRecords-1 && _overrideLastLine)
+            // a tap on or below it selects the last game's board. That row is the grid's last one,
+            // whether or not the list filled the page.
+            if ( _selectedRow >= gridRankingItems.RowDefinitions.Count - 1 && _overrideLastLine)
             {
                 _filterSeed = GameRankingRecords.Instance.LastGame.Seed;
-                _selectedRow = _maxRecords - 1;
+                _selectedRow = gridRankingItems.RowDefinitions.Count - 1;
             }
             else
             {
-                // A tap below the listed rows selects the last record. With an empty list the
-                // index becomes -1 and the lookup throws.
+                // A tap below the listed rows selects the last record.
                 _selectedRow = _selectedRow >= _rankingRecords.Count ? _rankingRecords.Count - 1 : _selectedRow;
                 _filterSeed = _rankingRecords[_selectedRow].Seed;
             }
