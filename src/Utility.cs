@@ -30,13 +30,15 @@ namespace BubbleBreaker
             {
                 // A missing or unreadable file, or a bad format, is swallowed by the catch below,
                 // so a sound that fails only plays nothing.
-                Stream stream = TitleContainer.OpenStream(path);
-                SoundEffect effect = SoundEffect.FromStream(stream);
-                // XNA audio needs the framework dispatcher pumped before Play, because Silverlight
-                // does not run the XNA game loop.
-                FrameworkDispatcher.Update();
+                using (Stream stream = TitleContainer.OpenStream(path))
+                {
+                    SoundEffect effect = SoundEffect.FromStream(stream);
+                    // XNA audio needs the framework dispatcher pumped before Play, because Silverlight
+                    // does not run the XNA game loop.
+                    FrameworkDispatcher.Update();
 
-                effect.Play();
+                    effect.Play();
+                }
             }
             catch
             {
