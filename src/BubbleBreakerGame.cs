@@ -72,6 +72,7 @@ namespace BubbleBreaker
                 y >= Height || y < 0 ||
                 _bubbles[x, y] < 0)
             {
+                ResetMaskBits();
                 ResetSelectedPosition();
                 return;
             }

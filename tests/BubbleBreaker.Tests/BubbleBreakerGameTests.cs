@@ -90,6 +90,12 @@ namespace BubbleBreaker.Tests
             Assert.Equal(0, game.SelectedScore);
             Assert.Equal(-1, game.SelectedPosition.x);
             Assert.Equal(-1, game.SelectedPosition.y);
+
+            // After a tap on an empty cell the group is no longer dimmed, so the next tap selects it again.
+            Tap(game, 1, 1);
+            Tap(game, 1, 0);
+            Assert.False(Tap(game, 1, 1));
+            Assert.Equal(6, game.SelectedScore);
         }
 
         [Fact]
