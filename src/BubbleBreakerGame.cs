@@ -122,6 +122,8 @@ namespace BubbleBreaker
                 }
                 ResetMaskBits();
                 TotalScore = _history.FootPrint.TotalScore;
+                // The undone move broke a group, so the restored board has a move left.
+                IsCompleted = false;
                 ResetSelectedPosition();
             }
         }
