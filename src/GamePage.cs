@@ -99,8 +99,8 @@ namespace BubbleBreaker
         private void InitImageSources()
         {
             // The order fixes the colour of each index stored in the game's Bubbles array. There
-            // are six entries, so a colour count above 6 would index past the array.
-            _bubbleImgSrcs = new ImageSource[6];
+            // are MaxBubbleCount entries, so a larger colour count would index past the array.
+            _bubbleImgSrcs = new ImageSource[GameConfigure.MaxBubbleCount];
             _bubbleImgSrcs[0] = new BitmapImage(new Uri("Images/BubbleRed.png", UriKind.Relative));
             _bubbleImgSrcs[1] = new BitmapImage(new Uri("Images/BubbleGreen.png", UriKind.Relative));
             _bubbleImgSrcs[2] = new BitmapImage(new Uri("Images/BubbleBlack.png", UriKind.Relative));
@@ -297,9 +297,9 @@ namespace BubbleBreaker
 
         private void abmNewRandomGame_Click(object sender, EventArgs e)
         {
-            // Next(10000) gives a seed from 0 to 9999, matching the range the seed box accepts.
-            // Storing it in GameConfigure lets the new-game page offer it again.
-            GameConfigure.Instance.StoredRandSeed = (new Random()).Next(10000);
+            // The seed falls in the range 0 to MaxRandSeed - 1, matching the range the seed box
+            // accepts. Storing it in GameConfigure lets the new-game page offer it again.
+            GameConfigure.Instance.StoredRandSeed = (new Random()).Next(GameConfigure.MaxRandSeed);
             NewGame();
         }
 

@@ -50,7 +50,7 @@ namespace BubbleBreaker
 
         private void ApplicationBarIconButton_Click_NewRandom(object sender, EventArgs e)
         {
-            edtSeed.Text = (new Random()).Next(10000).ToString();
+            edtSeed.Text = (new Random()).Next(GameConfigure.MaxRandSeed).ToString();
         }
 
         private void ApplicationBarIconButton_Click_No(object sender, EventArgs e)
