@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
@@ -74,7 +73,7 @@ namespace BubbleBreaker
         public List<GameRankRecord> GetTopRanking(BubbleBreakerGame game, int seed, int count)
         {
             var rankRecord =
-                from rec in this.Records.Cast<GameRankRecord>()
+                from rec in this.Records
                 where rec.Width == game.Width &&
                 rec.Height == game.Height &&
                 rec.BubbleTypeCount == game.BubbleTypeCount &&
@@ -82,9 +81,7 @@ namespace BubbleBreaker
                 orderby rec.Score descending
                 select rec;
 
-            ObservableCollection<GameRankRecord> recs = new ObservableCollection<GameRankRecord>(rankRecord.Take(count));
-
-            return recs.ToList();
+            return rankRecord.Take(count).ToList();
         }
 
     }
